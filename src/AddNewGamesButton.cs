@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds the new-games button once its texture from Main is available.
+/// </summary>
+public class AddNewGamesButton : MonoBehaviour
+{
+    private bool runOnce;
+
+    private float[] _xPos;
+
+    private void Start()
+    {
+        _xPos = new float[3];
+        _xPos[0] = -0.6f;
+        _xPos[1] = 0f;
+        _xPos[2] = 0.6f;
+    }
+
+    private void OnEnable()
+    {
+        // Checked on every enable, so the button appears on the first enable after the texture
+        // loads; runOnce stops duplicates.
+        if (Main.Instance.NewGamesTexture != null && !runOnce)
+        {
+            runOnce = true;
+            var text = "Btn_NewGames";
+            var gameObject = Instantiate(Resources.Load(text)) as GameObject;
+            gameObject.transform.parent = base.gameObject.transform.parent.transform;
+            gameObject.transform.position = base.gameObject.transform.position;
+            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            var uitexture = gameObject.GetComponentInChildren<UITexture>();
+            uitexture.mainTexture = Main.Instance.NewGamesTexture;
+            GUIRoot.Instance.SetNewGameButton(gameObject);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PolicyText : MonoBehaviour {
+	
+	public UITextList textList;
+	
+	void Start (){
+
+		// Read once at start; SettingsManager loads this text from Localization in its Awake.
+		string str = SettingsManager.Instance.PolicyText;
+		
+		textList.Add (str);
+	}
+	
+	
+	public void OnSubmit (){
+	}
+	
+}
