@@ -58,6 +58,15 @@ public class GameData : MonoBehaviour
 
     private string starKey = "Stars";
 
+    private int _difficulty;
+    public int Difficulty
+    {
+        get
+        {
+            return _difficulty;
+        }
+    }
+
     private int _rate = -9;
     public int RateState
     {
@@ -814,6 +823,7 @@ public class GameData : MonoBehaviour
                 t_difficulty = 1;
             }
         }
+        _difficulty = t_difficulty;
         GUIRoot.Instance.SetDifficulty(t_difficulty);
     }
 

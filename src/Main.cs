@@ -136,6 +136,7 @@ public class Main : MonoBehaviour {
 		}
 
 		StartCoroutine (LoadNewGamesLink ());
+		StartCoroutine (LoadStorePaths ());
 		
 		_soundManager.Init ();
 		
@@ -241,6 +242,9 @@ public class Main : MonoBehaviour {
 		case ("Btn_Win"):
 			store = "win";
 			break;
+		case ("Btn_Amazon"):
+			store = "amazon";
+			break;
 		default:
 			break;	
 		}
@@ -270,10 +274,8 @@ public class Main : MonoBehaviour {
 	
 	
 	void OnApplicationPause(bool paused) {
-		// This is overwritten on every call, so on resume it holds the current pause state, not
-		// the one saved while pausing.
-		timePausedStore = TimeManager.TimeIsPaused;
-
+		// timePausedStore is true only while the game is paused by going to the background, so a
+		// game paused by the player or the store stays paused on resume.
 		if (paused) {
 			Debug.Log ("AppPause");
 

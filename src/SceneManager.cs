@@ -43,7 +43,7 @@ public class SceneManager : MonoBehaviour {
 
 		// open Main level - full gui mode
 		// if Main is loaded normally the character is spawned at the default spawn point
-		if (currentTestMode == GameManager.LevelTestModes.FullGui) {
+		if (currentTestMode == GameManager.LevelTestModes.StartFullGame) {
 		
 			GameManager.LoadedFromLevel = false;
 			Application.LoadLevel ("Main");
