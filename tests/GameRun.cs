@@ -1,0 +1,83 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game through the example's host, in a fresh world: every static of the game,
+/// the stand-ins and the example is set back to its start value first.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    public readonly Host Host;
+    public readonly string Prefs;
+
+    public GameRun(string culture = "en-US", string prefs = null, bool android = false, string scene = "Splash", double wait = 4)
+    {
+        ResetStatics();
+        Console.SetError(TextWriter.Null);
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
+        // Requests to the game's web addresses go to a closed port on this machine.
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
+        Prefs = prefs ?? Path.GetTempFileName();
+        Host = new Host(Prefs, android);
+        Host.Start(scene);
+        if (wait > 0) Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+    }
+
+    private static Dictionary<FieldInfo, object> initial;
+
+    // The first run records every static's start value; later runs put them back, with fresh
+    // empty collections and a fresh random generator in place of the shared ones.
+    private static void ResetStatics()
+    {
+        bool record = initial == null;
+        if (record)
+        {
+            initial = new Dictionary<FieldInfo, object>();
+            foreach (var assembly in new[] { typeof(UnityEngine.Engine).Assembly, typeof(Main).Assembly, typeof(Host).Assembly })
+                foreach (var type in assembly.GetTypes())
+                {
+                    if (type.ContainsGenericParameters) continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.IsInitOnly) initial[f] = f.GetValue(null);
+                }
+            return;
+        }
+        foreach (var pair in initial)
+        {
+            object value = pair.Value;
+            if (value is System.Random) value = new System.Random(0);
+            else if (value is IEnumerable && !(value is string) && !(value is Array)) value = Activator.CreateInstance(value.GetType());
+            pair.Key.SetValue(null, value);
+        }
+    }
+
+    /// <summary>Runs the commands; fails on a script error; gives the last answer.</summary>
+    public string Do(params string[] commands)
+    {
+        string answer = string.Empty;
+        foreach (var command in commands)
+        {
+            answer = Host.Command(command);
+            Assert.DoesNotContain("error:", answer);
+        }
+        return answer;
+    }
+
+    public string Screen { get { return Do("screen"); } }
+
+    public void Dispose()
+    {
+        if (!Host.Ended) Host.End();
+    }
+}
