@@ -164,7 +164,7 @@ namespace Example
         private string Screen()
         {
             var sb = new StringBuilder();
-            sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "scene {0} | time {1} {2:0.00} s | platform {3}", Application.loadedLevelName, TimeManager.TimeIsPaused ? "paused" : "running", Time.time, Application.platform));
+            sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "scene {0} | time {1} {2:0.00} s | platform {3}", string.Join(" + ", Engine.LoadedScenes), TimeManager.TimeIsPaused ? "paused" : "running", Time.time, Application.platform));
             var gm = GameManager.Instance;
             if (gm != null && GUIRoot.Instance != null && GUIRoot.Instance.initialised)
             {
@@ -173,7 +173,7 @@ namespace Example
                 sb.AppendLine("coins " + ScoreManager.Instance.Coins + " | consent " + data.PlayerConsent + " | unlimited " + data.Unlimited + " | difficulty " + gm.Difficulty + " | ads " + (data.ShowAds == 1 ? "on" : "off") + " | rate " + data.RateState);
                 sb.AppendLine("stars " + string.Join(" ", data.LevelStars) + " | best times " + string.Join(" ", data.LevelScores));
                 var ads = Advertisements.Instance;
-                sb.AppendLine("banner " + (ads.bannerShown ? "shown" : "hidden") + " | interstitials " + ads.interstitialsShown + " | rewarded videos " + ads.rewardedVideosShown + " | joystick " + (GUIRoot.Instance._joy1.visible ? "shown " + GUIRoot.Instance._joy1.JoyAnchor : "hidden"));
+                sb.AppendLine("banner " + (ads.bannerShown ? "shown" : "hidden") + " | interstitials " + ads.interstitialsShown + " | rewarded videos " + ads.rewardedVideosShown + " | analytics hits " + GoogleUniversalAnalytics.Instance.hits.Count + " | joystick " + (GUIRoot.Instance._joy1.visible ? "shown " + GUIRoot.Instance._joy1.JoyAnchor : "hidden"));
                 var playing = new List<string>();
                 foreach (var source in SoundManager.Instance.GetComponentsInChildren<AudioSource>())
                     if (source.isPlaying) playing.Add(source.clip.name + string.Format(CultureInfo.InvariantCulture, " {0:0.00}", source.volume) + (source.mute ? " muted" : string.Empty));

@@ -8,7 +8,8 @@ namespace Example
     /// The level scenes Level0 to Level29, made by one builder. Every level has a board with the
     /// ball at its centre, the win hole at z +3 (tilt 0.3 0), a hole behind a checkpoint at z -3
     /// (tilt -0.3 0), a hole without a checkpoint at x +3 (tilt 0 -0.3), the open edge at x -4
-    /// (tilt 0 0.3), and one mechanic by its variant (level number modulo 8).
+    /// (tilt 0 0.3), and one mechanic by its variant (level number modulo 8). The two-ball levels
+    /// have a resting hole in front of each ball and the win hole between them.
     /// </summary>
     public static class Levels
     {
@@ -92,11 +93,8 @@ namespace Example
             Box<Game_HoleCollider>("Hole2", board, new Vector3(3, 0.25f, 0), HoleSize, true).gameObject.tag = "Deactivator";
             var checkpoint = Box<LastGoodPosition>("Checkpoint", board, new Vector3(0, 0.25f, -1.5f), new Vector3(1, 0.5f, 1), true);
             checkpoint.gameObject.AddComponent<MeshRenderer>();
-            if (v != Variant.TwoBalls)
-            {
-                Box<Game_WinHoleCollider>("WinHole", board, new Vector3(0, 0.25f, 3), HoleSize, true);
-                Box<Game_TargetCollider>("Target", board, new Vector3(0, -1.5f, 3), new Vector3(1, 0.5f, 1), true);
-            }
+            Box<Game_WinHoleCollider>("WinHole", board, new Vector3(0, 0.25f, 3), HoleSize, true);
+            Box<Game_TargetCollider>("Target", board, new Vector3(0, -1.5f, 3), new Vector3(1, 0.5f, 1), true);
 
             switch (v)
             {
@@ -131,9 +129,9 @@ namespace Example
                 case Variant.TwoBalls:
                     foreach (float x in new[] { -1f, 1f })
                     {
-                        var hole = Box<RestingHole>(x < 0 ? "RestingHoleLeft" : "RestingHoleRight", board, new Vector3(x, 0.25f, 3), HoleSize, true);
+                        var hole = Box<RestingHole>(x < 0 ? "RestingHoleLeft" : "RestingHoleRight", board, new Vector3(x, 0.25f, 3), new Vector3(0.2f, 0.5f, 0.2f), true);
                         var bottom = Obj("HoleBottom", hole.transform, 0, -0.55f, 0).AddComponent<BoxCollider>();
-                        bottom.size = new Vector3(0.6f, 0.2f, 0.6f);
+                        bottom.size = new Vector3(0.8f, 0.2f, 0.8f);
                         hole._myRB = bottom;
                     }
                     break;

@@ -20,7 +20,7 @@ public sealed class GameRun : IDisposable
     public readonly Host Host;
     public readonly string Prefs;
 
-    public GameRun(string culture = "en-US", string prefs = null, bool android = false, string scene = "Splash", double wait = 4)
+    public GameRun(string culture = "en-US", string prefs = null, bool android = false, string scene = "Splash", double wait = 4, Action seed = null)
     {
         ResetStatics();
         Console.SetError(TextWriter.Null);
@@ -28,6 +28,12 @@ public sealed class GameRun : IDisposable
         // Requests to the game's web addresses go to a closed port on this machine.
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
         Prefs = prefs ?? Path.GetTempFileName();
+        if (seed != null)
+        {
+            PlayerPrefs.Load(Prefs);
+            seed();
+            PlayerPrefs.Save();
+        }
         Host = new Host(Prefs, android);
         Host.Start(scene);
         if (wait > 0) Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
@@ -75,6 +81,31 @@ public sealed class GameRun : IDisposable
     }
 
     public string Screen { get { return Do("screen"); } }
+
+    /// <summary>Saved stars of the current version: the given levels' values, -1 (locked) after.</summary>
+    public static void SeedStars(params int[] stars)
+    {
+        var all = new string[30];
+        for (int i = 0; i < all.Length; i++) all[i] = i < stars.Length ? stars[i].ToString() : "-1";
+        PlayerPrefs.SetString("Stars", string.Join("x", all));
+        PlayerPrefs.SetInt("ReleaseVersion", 33);
+    }
+
+    /// <summary>From the title through mode select and the group arrows to the level's start screen.</summary>
+    public void OpenLevel(int level)
+    {
+        Do("click Btn_Play", "click Btn_Next");
+        for (int g = 0; g < level / 6; g++) Do("click Btn_GroupNext");
+        Do("click Btn_Level" + level, "wait 1");
+    }
+
+    public void StartLevel(int level)
+    {
+        OpenLevel(level);
+        Do("click Btn_Start");
+    }
+
+    public Rigidbody Ball(int index = 0) { return LevelMain.Instance.kugelGOs[index].GetComponent<Rigidbody>(); }
 
     public void Dispose()
     {

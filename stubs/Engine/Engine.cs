@@ -34,6 +34,8 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by the game's scripts (logged and skipped, as the engine does).</summary>
         public static List<string> Errors = new List<string>();
         public static int FrameCount;
+        /// <summary>The scenes loaded since the last single load, that one first.</summary>
+        public static List<string> LoadedScenes = new List<string>();
 
         public static void RegisterScene(string name, Action build)
         {
@@ -106,7 +108,9 @@ namespace UnityEngine
                 {
                     foreach (var root in roots.ToArray()) if (!root.kept) DestroyNow(root);
                     Application.loadedLevelName = load.Item1;
+                    LoadedScenes.Clear();
                 }
+                LoadedScenes.Add(load.Item1);
                 loading = true;
                 try { scenes[load.Item1](); }
                 finally { loading = false; }
