@@ -118,7 +118,7 @@ namespace Example
                         Box<KeyCollision>("Key" + k, lockObject.transform, new Vector3(0, 0.25f, k), new Vector3(0.5f, 0.5f, 0.5f), true).gameObject.AddComponent<TweenScale>();
                     break;
                 case Variant.Ice:
-                    Box<IceCollision>("Ice", board, new Vector3(0, 0.25f, 1.5f), new Vector3(8, 0.5f, 1.4f), true);
+                    Box<IceCollision>("Ice", board, new Vector3(0, 0.25f, 1.3f), new Vector3(8, 0.5f, 1f), true);
                     break;
                 case Variant.ArrowGate:
                     var arrowIn = Box<ArrowIn>("ArrowIn", board, new Vector3(0, 0.25f, 1), new Vector3(2, 0.5f, 0.4f), true);

@@ -143,7 +143,7 @@ namespace UnityEngine
         private static void CollectBehaviours(GameObject go, List<MonoBehaviour> list)
         {
             if (!go.active || go.destroyed) return;
-            foreach (var c in go.components) if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed) list.Add(mb);
+            foreach (var c in go.components) if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed && !mb.doomed) list.Add(mb);
             foreach (var child in go.transform.children) CollectBehaviours(child.gameObject, list);
         }
 

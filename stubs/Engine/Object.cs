@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Object
     {
         private string _name = string.Empty;
-        internal bool destroyed;
+        internal bool destroyed, doomed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
@@ -38,7 +38,15 @@ namespace UnityEngine
             return map[c];
         }
 
-        public static void Destroy(Object obj) { if (Alive(obj)) Engine.destroyQueue.Add(obj); }
+        // Gone at the end of the frame; its scripts get no more calls.
+        public static void Destroy(Object obj)
+        {
+            if (!Alive(obj)) return;
+            Engine.destroyQueue.Add(obj);
+            var go = obj as GameObject;
+            if (go == null) obj.doomed = true;
+            else foreach (var c in go.GetComponentsInChildren<Component>()) c.doomed = true;
+        }
 
         public static void DontDestroyOnLoad(Object obj)
         {
