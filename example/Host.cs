@@ -70,9 +70,9 @@ namespace Example
                 case "click":
                     var target = FindActive(w[1]);
                     if (target == null) return "no active object " + w[1];
-                    if (!UICamera.Click(target)) return w[1] + " is disabled";
+                    bool enabled = UICamera.Click(target);
                     Frames(1);
-                    return "clicked " + w[1];
+                    return "clicked " + w[1] + (enabled ? string.Empty : " (its button is disabled)");
                 case "tilt":
                     Input.acceleration = new Vector3(F(w[1]), F(w[2]), 0);
                     Frames(1);

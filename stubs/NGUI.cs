@@ -153,19 +153,18 @@ public class EventDelegate
 
 public static class UICamera
 {
-    /// <summary>A touch on an active object: OnPress(true), then its enabled UIButton's or its
-    /// UIToggle's delegates, then OnClick. False when nothing there takes the touch.</summary>
+    /// <summary>A touch on an active object: OnPress(true), then its UIButton's delegates (only
+    /// when it is enabled) or its UIToggle's change, then OnClick. False when its button is
+    /// disabled.</summary>
     public static bool Click(GameObject go)
     {
-        if (go == null || !go.activeInHierarchy) return false;
-        var button = go.GetComponent<UIButton>();
-        if (button != null && !button.isEnabled) return false;
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        if (button != null) EventDelegate.Execute(button.onClick);
+        var button = go.GetComponent<UIButton>();
+        if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
         var toggle = go.GetComponent<UIToggle>();
         if (toggle != null && !(toggle.value && toggle.group != 0)) toggle.value = !toggle.value;
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-        return true;
+        return button == null || button.isEnabled;
     }
 }
 
