@@ -90,7 +90,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random rng = new System.Random(0);
+        private static System.Random rng = new System.Random(Environment.TickCount);
         /// <summary>The upper bound is left out.</summary>
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
