@@ -249,8 +249,6 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : value - _parent.position; }
         }
 
-        public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
-
         // The up axis after the Euler rotation (z, then x, then y).
         public Vector3 up
         {

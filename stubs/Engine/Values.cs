@@ -12,7 +12,6 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-        public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -99,13 +98,12 @@ namespace UnityEngine
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer }
     public enum SystemLanguage { Dutch, English, French, German, Italian, Japanese, Polish, Portuguese, Russian, Spanish, Swedish, Turkish, Unknown }
-    public enum KeyCode { None, Escape, Space, Return }
-    public enum RigidbodyConstraints { None = 0, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+    public enum KeyCode { None, Escape }
+    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
