@@ -11,7 +11,7 @@ public class GeoCountry
 
     public void StartRequest()
     {
-        string culture = CultureInfo.CurrentCulture.Name;
-        CountryCode = culture.Contains("-") ? new RegionInfo(culture).TwoLetterISORegionName : "error";
+        try { CountryCode = new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName; }
+        catch (System.ArgumentException) { CountryCode = "error"; }
     }
 }

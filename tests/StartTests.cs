@@ -43,10 +43,11 @@ public class StartTests
         using (var run = new GameRun(prefs: prefs))
         {
             string screen = run.Screen;
-            Assert.Contains("coins 6 | consent no | unlimited 0 | difficulty 0", screen);
+            Assert.Contains("coins 6 | consent no | unlimited 0 | difficulty 0 | ads on | rate -8", screen);
             Assert.Contains("stars 3 0 0 0 0 0 -1", screen);
             Assert.Contains("best times 1 0", screen);
             Assert.Equal(2, PlayerPrefs.GetInt("PlayCounter"));
+            Assert.StartsWith("1x0x", PlayerPrefs.GetString("AllPlayedLevel"));
         }
     }
 
