@@ -41,12 +41,11 @@ public sealed class GameRun : IDisposable
 
     private static Dictionary<FieldInfo, object> initial;
 
-    // The first run records every static's start value; later runs put them back, with fresh
-    // empty collections and a fresh random generator in place of the shared ones.
+    // The first run records every static's start value; each run puts them back, with fresh
+    // empty collections and a random generator of a fixed seed in place of the shared ones.
     private static void ResetStatics()
     {
-        bool record = initial == null;
-        if (record)
+        if (initial == null)
         {
             initial = new Dictionary<FieldInfo, object>();
             foreach (var assembly in new[] { typeof(UnityEngine.Engine).Assembly, typeof(Main).Assembly, typeof(Host).Assembly })
@@ -57,7 +56,6 @@ public sealed class GameRun : IDisposable
                     foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsLiteral && !f.IsInitOnly) initial[f] = f.GetValue(null);
                 }
-            return;
         }
         foreach (var pair in initial)
         {
