@@ -175,19 +175,18 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Calls a method of 0 or 1 argument by name, private ones too; false when the
-        /// script has none.</summary>
-        internal static bool Call(MonoBehaviour mb, string name, object arg)
+        /// <summary>Calls a method of 0 or 1 argument by name, private ones too, when the script
+        /// has one.</summary>
+        internal static void Call(MonoBehaviour mb, string name, object arg)
         {
             var m = FindMethod(mb.GetType(), name);
-            if (m == null) return false;
+            if (m == null) return;
             var ps = m.GetParameters();
             object[] args = null;
             if (ps.Length == 1)
                 args = new[] { arg != null && ps[0].ParameterType.IsInstanceOfType(arg) ? arg : (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try { m.Invoke(mb, args); }
             catch (TargetInvocationException e) { Report(e.InnerException, mb.GetType().Name + "." + name); }
-            return true;
         }
 
         internal static void Report(Exception e, string where)
@@ -268,9 +267,9 @@ namespace UnityEngine
             if (mb.awakened) Call(mb, "OnDestroy", null);
         }
 
-        internal static GameObject Clone(GameObject original, Dictionary<Object, Object> map)
+        internal static GameObject Clone(GameObject original)
         {
-            map = map ?? new Dictionary<Object, Object>();
+            var map = new Dictionary<Object, Object>();
             var copy = CopyTree(original, map);
             foreach (var pair in map) if (pair.Value is Component c && !(c is Transform)) Remap(c, map);
             copy.name = original.name + "(Clone)";

@@ -29,14 +29,8 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject go) return Engine.Clone(go, null);
-            var c = (Component)original;
-            var map = new Dictionary<Object, Object>();
-            Engine.Clone(c.gameObject, map);
-            return map[c];
-        }
+        // The scripts instantiate prefabs, which are GameObjects.
+        public static Object Instantiate(Object original) { return Engine.Clone((GameObject)original); }
 
         // Gone at the end of the frame; its scripts get no more calls.
         public static void Destroy(Object obj)
