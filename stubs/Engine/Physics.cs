@@ -23,25 +23,25 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            var colliders = new List<Collider>();
+            // The enabled colliders on active objects, each with the body it belongs to (or null).
+            var colliders = new Dictionary<Collider, Rigidbody>();
             var bodies = new List<Rigidbody>();
             foreach (var go in Engine.AllObjects())
                 if (go.activeInHierarchy)
                     foreach (var c in go.components)
                     {
-                        if (c is Collider col && col.enabled) colliders.Add(col);
+                        if (c is Collider col && col.enabled) colliders[col] = col.GetComponentInParent<Rigidbody>();
                         if (c is Rigidbody rb) bodies.Add(rb);
                     }
             foreach (var rb in bodies) Move(rb, colliders, dt);
             var now = new HashSet<Tuple<Collider, Collider>>();
-            foreach (var rb in bodies)
-                foreach (var own in rb.GetComponentsInChildren<Collider>())
-                {
-                    if (!own.enabled || own.GetComponentInParent<Rigidbody>() != rb) continue;
-                    foreach (var t in colliders)
-                        if (t.isTrigger && t.GetComponentInParent<Rigidbody>() != rb && !ignored.Contains(Tuple.Create(own, t)) && own.bounds.Intersects(t.bounds))
-                            now.Add(Tuple.Create(own, t));
-                }
+            foreach (var own in colliders)
+            {
+                if (own.Value == null) continue;
+                foreach (var t in colliders)
+                    if (t.Key.isTrigger && t.Value != own.Value && !ignored.Contains(Tuple.Create(own.Key, t.Key)) && own.Key.bounds.Intersects(t.Key.bounds))
+                        now.Add(Tuple.Create(own.Key, t.Key));
+            }
             foreach (var pair in now) Send(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (var pair in touching) if (!now.Contains(pair) && pair.Item1 && pair.Item2) Send(pair, "OnTriggerExit");
             touching = now;
@@ -53,7 +53,7 @@ namespace UnityEngine
             if (Live(pair.Item1)) pair.Item1.gameObject.SendMessage(message, pair.Item2);
         }
 
-        private static void Move(Rigidbody rb, List<Collider> colliders, float dt)
+        private static void Move(Rigidbody rb, Dictionary<Collider, Rigidbody> colliders, float dt)
         {
             if (rb.isKinematic || rb.constraints == RigidbodyConstraints.FreezeAll || rb.sleeping) return;
             var own = rb.GetComponent<Collider>();
@@ -69,9 +69,10 @@ namespace UnityEngine
             var pos = old + v * dt;
             float half = own == null ? 0 : own.bounds.extents.y;
             rb.grounded = false;
-            foreach (var c in colliders)
+            foreach (var pair in colliders)
             {
-                if (c == own || c.isTrigger || c.GetComponentInParent<Rigidbody>() == rb || (own != null && ignored.Contains(Tuple.Create(own, c)))) continue;
+                var c = pair.Key;
+                if (c.isTrigger || pair.Value == rb || (own != null && ignored.Contains(Tuple.Create(own, c)))) continue;
                 var b = c.bounds;
                 if (pos.x < b.min.x || pos.x > b.max.x || pos.z < b.min.z || pos.z > b.max.z) continue;
                 if (old.y - half >= b.max.y - 0.05f && pos.y - half < b.max.y)
