@@ -418,8 +418,12 @@ public class GameManager : MonoBehaviour
                 break;
 
             case Events.UnPause:
-                TimeManager.TimePaused(false);
+                // Back to the stored state: Paused (the store closed over the pause screen) keeps
+                // the time paused, and the pause screen, reached only from the game, then returns
+                // to Ingame.
                 _currentState = _storedState;
+                _storedState = States.Ingame;
+                TimeManager.TimePaused(_currentState == States.Paused);
                 break;
 
             case Events.ReloadLevel:

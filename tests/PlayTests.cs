@@ -162,6 +162,10 @@ public class PlayTests
             run.Do("wait 1");
             Assert.Contains("game Paused | gui ingamepause", run.Screen);
             Assert.Equal(at, run.Ball().position);
+            run.Do("click Btn_Shop", "click Btn_Close", "wait 1");
+            Assert.Contains("time paused", run.Screen);
+            Assert.Contains("game Paused | gui ingamepause", run.Screen);
+            Assert.Equal(at, run.Ball().position);
             run.Do("click Btn_Play", "wait 0.1");
             Assert.Contains("game Ingame | gui Level_Run", run.Screen);
             Assert.NotEqual(at, run.Ball().position);

@@ -58,14 +58,14 @@ public class StoreTests
         using (var run = new GameRun(seed: () => PlayerPrefs.SetInt("Coins", 21)))
         {
             run.StartLevel(0);
-            run.Do("click Btn_Pause", "click Btn_Shop");
+            run.Do("tilt 0 0.3", "wait 3", "click Btn_Shop");
             string screen = run.Screen;
             Assert.Contains("gui OpenStore", screen);
             Assert.Contains("time paused", screen);
             Assert.Contains("Coins \"21\"", screen);
             Assert.Contains("Btn_Buy_Coins_1 (disabled)\n    Btn_Buy_Coins_2 (disabled)", screen);
             run.Do("click Btn_Close");
-            Assert.Contains("gui ingamepause", run.Screen);
+            Assert.Contains("gui ingameFail", run.Screen);
             Assert.Contains("time running", run.Screen);
         }
     }
