@@ -133,6 +133,7 @@ namespace Example
                         var bottom = Obj("HoleBottom", hole.transform, 0, -0.55f, 0).AddComponent<BoxCollider>();
                         bottom.size = new Vector3(0.8f, 0.2f, 0.8f);
                         hole._myRB = bottom;
+                        hole.gameObject.AddComponent<HoleSides>();
                     }
                     break;
                 case Variant.Gems:
@@ -141,6 +142,28 @@ namespace Example
                     Obj("Gem1", gems.transform, 0, 0.25f, 1).AddComponent<MeshRenderer>();
                     Obj("Gem2", gems.transform, 1, 0.25f, 2).AddComponent<MeshRenderer>();
                     break;
+            }
+        }
+
+        /// <summary>
+        /// The sides of a resting hole. The physics stand-in has no walls, so this keeps a ball that
+        /// has dropped below the ground within the hole's rim, as the sides of a hole would.
+        /// </summary>
+        class HoleSides : MonoBehaviour
+        {
+            const float Rim = 0.25f;
+
+            void OnTriggerStay(Collider ball)
+            {
+                var offset = ball.rigidbody.position - transform.position;
+                if (offset.y >= 0)
+                    return;
+                float x = Mathf.Clamp(offset.x, -Rim, Rim), z = Mathf.Clamp(offset.z, -Rim, Rim);
+                var velocity = ball.rigidbody.velocity;
+                if (x != offset.x && velocity.x * offset.x > 0) velocity.x = 0;
+                if (z != offset.z && velocity.z * offset.z > 0) velocity.z = 0;
+                ball.rigidbody.position = transform.position + new Vector3(x, offset.y, z);
+                ball.rigidbody.velocity = velocity;
             }
         }
     }

@@ -116,7 +116,7 @@ public class MechanicsTests
             Assert.Contains("game WaitToShowResult", run.Screen);
             Assert.Contains("TargetsToWin \"2/2\"", run.Screen);
             run.Do("wait 2");
-            Assert.Contains("TargetsToWin \"0/2\"", run.Screen);
+            Assert.Contains("TargetsToWin \"2/2\"", run.Screen);
             run.Do("wait 2");
             Assert.Contains("gui Level_Win", run.Screen);
         }
