@@ -11,11 +11,13 @@ public class AddMobileBadges : MonoBehaviour
 
     private void Start()
     {
-        // Horizontal offsets for at most three badges, in link order: left, centre, right.
-        _xPos = new float[3];
+        // Horizontal offsets for at most four badges (one per store key), in link order: left,
+        // centre, right, then one further right.
+        _xPos = new float[4];
         _xPos[0] = -0.6f;
         _xPos[1] = 0f;
         _xPos[2] = 0.6f;
+        _xPos[3] = 1.2f;
     }
 
     private void Update()

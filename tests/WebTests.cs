@@ -71,6 +71,18 @@ public class WebTests
     }
 
     [Fact]
+    public void AllFourStoreLinksGiveFourBadgesInARow()
+    {
+        using (var run = new GameRun(wait: 0))
+        using (new Proxy(new Dictionary<string, string> { { "labyrinthtwo.txt", "apple|a,google|g,win|w,amazon|z" } }))
+        {
+            run.Do("wait 4");
+            Assert.EndsWith("Badges\n    Btn_Appstore\n    Btn_Playstore\n    Btn_Win\n    Btn_Amazon", run.Screen);
+            Assert.Equal(1.8, GameObject.Find("Btn_Amazon").transform.position.x - GameObject.Find("Btn_Appstore").transform.position.x, 3);
+        }
+    }
+
+    [Fact]
     public void FailedRequestsShowNothing()
     {
         using (var run = new GameRun(wait: 0))
