@@ -268,15 +268,15 @@ public class GUIRoot : MonoBehaviour
 
             }
         }
-        // These buttons are found only when SKUHelper.HasAds() is true, yet they are set every
-        // frame.
-        if (IsRewardedVideoReady())
+        // These buttons are found only when SKUHelper.HasAds() is true, so only then are they set,
+        // every frame.
+        if (SKUHelper.HasAds() && IsRewardedVideoReady())
         {
             _btn_Rewarded_Video.isEnabled = true;
             _watchMovie.isEnabled = true;
             _btn_Rewarded_VideoPreview.isEnabled = true;
         }
-        else
+        else if (SKUHelper.HasAds())
         {
             _btn_Rewarded_Video.isEnabled = false;
             _watchMovie.isEnabled = false;
@@ -1455,10 +1455,9 @@ public class GUIRoot : MonoBehaviour
     {
         GameManager.Instance.OnEvent(GameManager.Events.UnPause);
 
-        ResetGuiState();
+        // SetGUIState turns the Level_Run panels and the joystick back on.
+        SetGUIState("Level_Run");
 
-        // _state is set directly without SetGUIState, so the Level_Run panels are not turned back
-        // on here.
         _state = "Level_Run";
     }
 

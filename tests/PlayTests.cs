@@ -173,7 +173,10 @@ public class PlayTests
             Assert.Contains("gui ingamepause", run.Screen);
             run.Do("click Btn_Play", "mouse 0");
             Assert.Contains("gui ingamepause", run.Screen);
-            run.Do("click Btn_Select");
+            run.Do("send GUIRoot ContinueLevel");
+            Assert.Contains("game Ingame | gui Level_Run", run.Screen);
+            Assert.Contains("Btn_Pause", run.Screen);
+            run.Do("key escape", "click Btn_Select");
             Assert.Contains("gui Level_Select", run.Screen);
             Assert.Null(LevelMain.Instance);
         }
