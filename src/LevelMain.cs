@@ -297,8 +297,8 @@ public class LevelMain : MonoBehaviour
 			_sparkleTransforms[_kugelCount] = _sparkles[_kugelCount].transform;
 			_sparkleTransforms[_kugelCount].parent = _levelHolder.transform;
 			
-			// The glow circle exists only for single-ball levels. Update and ScaleUpFlash use
-			// _glowTransform, which stays null otherwise.
+			// The glow circle exists only for single-ball levels. _glowTransform stays null
+			// otherwise, so Update and Win use it only on those.
 			if(kugelGOs.Length == 1)
 			{
 				if(GameManager.Instance.flashLight || flashLight)
@@ -1119,7 +1119,8 @@ public class LevelMain : MonoBehaviour
 	{
 		_running = false;	
 		
-		if(flashLight)
+		// The glow exists only on single-ball levels.
+		if(flashLight && _kugeln.Length == 1)
 		{
 			ScaleUpFlash();
 		}

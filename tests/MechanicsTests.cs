@@ -111,6 +111,8 @@ public class MechanicsTests
         using (var run = new GameRun())
         {
             run.StartLevel(5);
+            // The level's flash light flag, which makes no glow with two balls, does not stop the win.
+            LevelMain.Instance.flashLight = true;
             Assert.Contains("TargetsToWin \"0/2\"", run.Screen);
             run.Do("tilt 0.3 0", "wait 1");
             Assert.Contains("game WaitToShowResult", run.Screen);
