@@ -15,7 +15,8 @@ public class Physic_Direction : MonoBehaviour {
 	public float _yOff;
 
 	/// <summary>
-	/// Captured when the object is created, before FixedUpdate starts replacing Physics.gravity.
+	/// Captured when the object is created, before FixedUpdate starts replacing Physics.gravity;
+	/// OnDestroy puts it back, so the next board captures the same base.
 	/// </summary>
 	Vector3 _base_Gravitiy = Physics.gravity;
 
@@ -64,6 +65,11 @@ public class Physic_Direction : MonoBehaviour {
 
 
 
+	void OnDestroy () {
+
+		Physics.gravity = _base_Gravitiy;
+	}
+
 	void OnGUI () {
 
 
@@ -72,6 +78,7 @@ public class Physic_Direction : MonoBehaviour {
 		if (!_running) {
 			if (GUI.Button(new Rect(290,295,40,30),"Click")) {
 				_running = true;
+				_lockMouse();
 			}
 		}
 	}

@@ -109,6 +109,10 @@ public class WebTests
             var velocity = GameObject.Find("Ball").GetComponent<Rigidbody>().velocity;
             Assert.True(gravity.x > 1 && velocity.x > 1, gravity + " " + velocity);
             Assert.True(gravity.z < -1 && velocity.z < -1, gravity + " " + velocity);
+            // A reloaded board starts again from the base gravity, not from the tilted one.
+            Application.LoadLevel("PhysicTest");
+            run.Do("wait 1");
+            Assert.Equal(new Vector3(0, -19.62f, 0), Physics.gravity);
         }
     }
 
