@@ -224,7 +224,7 @@ public class GameData : MonoBehaviour
 				InEurope = -1;
 				PlayerConsent = Consent.unknown;
 				
-				Debug.Log(" GeoCountry.Instance.CountryCode == error" + GeoCountry.Instance.CountryCode == "error");
+				Debug.Log(" GeoCountry.Instance.CountryCode == error " + GeoCountry.Instance.CountryCode);
             }
             else if (IsInEuropeCountry())
             {
@@ -685,9 +685,10 @@ public class GameData : MonoBehaviour
     }
     public void OverrideStars(string t_string)
     {
+        // GetStarsString ends with a delimiter and may hold more values than there are levels.
         char[] delimiter = { 'x' };
-        string[] values = t_string.Split(delimiter);
-        int len = values.Length;
+        string[] values = t_string.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+        int len = Math.Min(values.Length, _levelStars.Length);
         for (int i = 0; i < len; i++)
         {
             string val = values[i];

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -70,6 +71,17 @@ public class StartTests
             run.Do("send GameData ClearScores");
             Assert.Contains("coins 5", run.Screen);
             Assert.Contains("stars 0 0 0 0 0 0 -1", run.Screen);
+        }
+    }
+
+    [Fact]
+    public void OverrideStarsTakesAStarsStringWithItsEndingDelimiter()
+    {
+        using (var run = new GameRun())
+        {
+            run.Do("send GameData OverrideStars 3x2x1x" + string.Concat(Enumerable.Repeat("0x", 30)));
+            Assert.Contains("stars 3 2 1 0 0 0 0 0", run.Screen);
+            Assert.StartsWith("3x2x1x0x0x0x0x", PlayerPrefs.GetString("Stars"));
         }
     }
 
