@@ -2,7 +2,8 @@ using UnityEngine;
 
 public class BoltRoot : MonoBehaviour
 {
-    private Bolt[] _bolts;
+    // Empty until Start finds the bolts, so a step before a disabled root is destroyed ticks none.
+    private Bolt[] _bolts = new Bolt[0];
 
     private void Start()
     {
