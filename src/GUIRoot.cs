@@ -1455,10 +1455,8 @@ public class GUIRoot : MonoBehaviour
     {
         GameManager.Instance.OnEvent(GameManager.Events.UnPause);
 
-        // SetGUIState turns the Level_Run panels and the joystick back on.
+        // SetGUIState turns the Level_Run panels and the joystick back on and sets _state.
         SetGUIState("Level_Run");
-
-        _state = "Level_Run";
     }
 
     public void ContinueNextLevel(int openLv)
