@@ -26,33 +26,32 @@ public class AddMobileBadges : MonoBehaviour
         if (Main.Instance.StoreLinks != null && !runOnce)
         {
             runOnce = true;
-            var obj2 = Main.Instance.StoreLinks;
-            var num = 0;
-            foreach (var keyValuePair in obj2)
+            var badgeIndex = 0;
+            foreach (var storeLink in Main.Instance.StoreLinks)
             {
-                var text = string.Empty;
-                switch (keyValuePair.Key)
+                var prefabName = string.Empty;
+                switch (storeLink.Key)
                 {
                     case "apple":
-                        text = "Btn_Appstore";
+                        prefabName = "Btn_Appstore";
                         break;
                     case "google":
-                        text = "Btn_Playstore";
+                        prefabName = "Btn_Playstore";
                         break;
                     case "win":
-                        text = "Btn_Win";
+                        prefabName = "Btn_Win";
                         break;
                     case "amazon":
-                        text = "Btn_Amazon";
+                        prefabName = "Btn_Amazon";
                         break;
                 }
                 // The prefab is loaded by the name picked from the link key.
-                var gameObject = Instantiate(Resources.Load(text)) as GameObject;
-                gameObject.name = text;
-                gameObject.transform.parent = base.gameObject.transform.parent.transform;
-                gameObject.transform.position = base.gameObject.transform.position + new Vector3(_xPos[num], 0f, -1f);
-                gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                num++;
+                var badge = Instantiate(Resources.Load(prefabName)) as GameObject;
+                badge.name = prefabName;
+                badge.transform.parent = transform.parent;
+                badge.transform.position = transform.position + new Vector3(_xPos[badgeIndex], 0f, -1f);
+                badge.transform.localScale = new Vector3(1f, 1f, 1f);
+                badgeIndex++;
             }
         }
     }

@@ -24,14 +24,13 @@ public class AddNewGamesButton : MonoBehaviour
         if (Main.Instance.NewGamesTexture != null && !runOnce)
         {
             runOnce = true;
-            var text = "Btn_NewGames";
-            var gameObject = Instantiate(Resources.Load(text)) as GameObject;
-            gameObject.transform.parent = base.gameObject.transform.parent.transform;
-            gameObject.transform.position = base.gameObject.transform.position;
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            var uitexture = gameObject.GetComponentInChildren<UITexture>();
+            var button = Instantiate(Resources.Load("Btn_NewGames")) as GameObject;
+            button.transform.parent = transform.parent;
+            button.transform.position = transform.position;
+            button.transform.localScale = new Vector3(1f, 1f, 1f);
+            var uitexture = button.GetComponentInChildren<UITexture>();
             uitexture.mainTexture = Main.Instance.NewGamesTexture;
-            GUIRoot.Instance.SetNewGameButton(gameObject);
+            GUIRoot.Instance.SetNewGameButton(button);
         }
     }
 }

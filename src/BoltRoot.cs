@@ -23,8 +23,7 @@ public class BoltRoot : MonoBehaviour
     /// </summary>
     private void FixedUpdate()
     {
-        var array = _bolts;
-        foreach (var bolt in array)
+        foreach (var bolt in _bolts)
         {
             bolt.ExternalUpdate();
         }
@@ -32,8 +31,7 @@ public class BoltRoot : MonoBehaviour
 
     public void Reset()
     {
-        var array = _bolts;
-        foreach (var bolt in array)
+        foreach (var bolt in _bolts)
         {
             bolt.Reset();
         }

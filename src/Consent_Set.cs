@@ -30,8 +30,7 @@ public class Consent_Set : MonoBehaviour
             GameManager.Instance.OnEvent(myEvent);
             // Shows this option's selector and hides the others in myGroup.
             _selector.enabled = true;
-            var array = myGroup;
-            foreach (var uisprite in array)
+            foreach (var uisprite in myGroup)
             {
                 uisprite.enabled = false;
             }

@@ -22,12 +22,11 @@ public class Level_Button : MonoBehaviour
     {
         // A star value of -1 means locked; myId must be set to a valid level index before Start.
         _levelStatus = GameData.Instance.LevelStars[myId];
-        _uiButton = base.gameObject.GetComponent<UIButton>();
-        var gameObject = Instantiate(GUIRoot.Instance.info) as GameObject;
-        gameObject.transform.parent = base.transform;
-        var localPosition = new Vector3(0f, -46f, 0f);
-        gameObject.transform.localPosition = localPosition;
-        _info = gameObject.GetComponent<UILabel>();
+        _uiButton = GetComponent<UIButton>();
+        var infoLabel = Instantiate(GUIRoot.Instance.info) as GameObject;
+        infoLabel.transform.parent = transform;
+        infoLabel.transform.localPosition = new Vector3(0f, -46f, 0f);
+        _info = infoLabel.GetComponent<UILabel>();
         if (_levelStatus == -1)
         {
             isOpen = false;
