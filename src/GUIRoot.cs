@@ -139,8 +139,6 @@ public class GUIRoot : MonoBehaviour
 
         Debug.Log(myName + " Awake");
 
-        Main s = FindObjectOfType(typeof(Main)) as Main;
-
     }
 
     public void Init()
@@ -507,8 +505,6 @@ public class GUIRoot : MonoBehaviour
         if (_state == state)
             return;
 
-        Transform tempParent;
-
         switch (state)
         {
 
@@ -711,8 +707,7 @@ public class GUIRoot : MonoBehaviour
                     }
                     if (child.gameObject.name == "Txt_Stars_Needed")
                     {
-                        tempParent = child;
-                        starsLabel = tempParent.gameObject.GetComponent<UILabel>();
+                        starsLabel = child.GetComponent<UILabel>();
                     }
                 }
                 int group = -1;
@@ -1203,13 +1198,11 @@ public class GUIRoot : MonoBehaviour
         }
 
         //update stars info
-        Transform tempParent;
         foreach (Transform child in guiStates["Level_Select"].transform)
         {
             if (child.gameObject.name == "Txt_Stars_Needed")
             {
-                tempParent = child;
-                starsLabel = tempParent.gameObject.GetComponent<UILabel>();
+                starsLabel = child.GetComponent<UILabel>();
             }
 
         }

@@ -23,9 +23,8 @@ public class KeyCollision : MonoBehaviour
             // RegisterLock must have run before any trigger, or this throws.
             _myLock.IncreaseKeys();
 
-            GameObject obj;
-            obj = CFX_SpawnSystem.GetNextObject(SettingsManager.Instance.softStar, true);
-            obj.transform.position = transform.position;
+            GameObject star = CFX_SpawnSystem.GetNextObject(SettingsManager.Instance.softStar, true);
+            star.transform.position = transform.position;
         }
     }
 

@@ -9,8 +9,7 @@ public class LegalText : MonoBehaviour
     void Start()
     {
         // The legal text is added once, when the list starts.
-        string temp = SettingsManager.Instance.LegalText;
-        textList.Add(temp);
+        textList.Add(SettingsManager.Instance.LegalText);
     }
 
     public void OnSubmit()

@@ -150,11 +150,6 @@ public class LevelMain : MonoBehaviour
 	
 	void Awake()
 	{
-		Main main = FindObjectOfType(typeof(Main)) as Main;
-		if(main == null)
-		{
-		}
-		
 		GameObject _cam = GameObject.Find("GameCamera");
 		// Parenting the camera to the level makes it follow the level transform. Awake throws if
 		// no object named "GameCamera" exists.

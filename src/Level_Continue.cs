@@ -8,11 +8,10 @@ public class Level_Continue : MonoBehaviour
 
     public void OnClickDirect()
     {
-        // Next level by index, e.g. after level 4 it continues to 5.
-        var num = GameManager.CurrentLevel + 1;
         if (!GUIRoot.Instance.Locked)
         {
-            GUIRoot.Instance.ContinueNextLevel(num);
+            // Next level by index, e.g. after level 4 it continues to 5.
+            GUIRoot.Instance.ContinueNextLevel(GameManager.CurrentLevel + 1);
         }
     }
 }

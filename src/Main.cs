@@ -223,9 +223,9 @@ public class Main : MonoBehaviour {
 		string stars = GameData.Instance.GetStarsString();
 
 		
-		string name2 = "http://www.meltano.example/classic-labyrinth/?stars=" + stars + "&referrer=labyrinth";
+		string url = "http://www.meltano.example/classic-labyrinth/?stars=" + stars + "&referrer=labyrinth";
 		// ExternalEval runs JavaScript in the hosting page, so this only acts in a browser build.
-		Application.ExternalEval ("top.location.href='" + name2 + "'");
+		Application.ExternalEval ("top.location.href='" + url + "'");
 	}
 
 	public void MobileGames(string t_Name){
@@ -260,12 +260,9 @@ public class Main : MonoBehaviour {
 
 	public void NewGames(){
 
-		string path = NewGamesPath;
+		GoogleUniversalAnalytics.Instance.sendEventHit ("Advertising","New Games",NewGamesPath,-1);
 
-		GoogleUniversalAnalytics event2 = GoogleUniversalAnalytics.Instance;
-		event2.sendEventHit ("Advertising","New Games",NewGamesPath,-1);
-
-		Application.OpenURL (path);		
+		Application.OpenURL (NewGamesPath);		
 	}
 
 	#endregion

@@ -7,9 +7,7 @@ public class PolicyText : MonoBehaviour {
 	void Start (){
 
 		// Read once at start; SettingsManager loads this text from Localization in its Awake.
-		string str = SettingsManager.Instance.PolicyText;
-		
-		textList.Add (str);
+		textList.Add (SettingsManager.Instance.PolicyText);
 	}
 	
 	

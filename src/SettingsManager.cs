@@ -106,7 +106,7 @@ public class SettingsManager : MonoBehaviour {
 					// from Instantiate's result.
 					Object asset = Resources.Load ("SettingsManager",typeof(GameObject));
 					
-					SettingsManager go = Instantiate(asset) as SettingsManager;
+					Instantiate(asset);
 					_instance = FindObjectOfType(typeof(SettingsManager)) as SettingsManager;
 				}
 			}
