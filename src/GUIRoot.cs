@@ -905,8 +905,8 @@ public class GUIRoot : MonoBehaviour
                 }
                 guiStates["Level_Start"].SetAllActive(true);
 
-                UILabel text1 = guiStates["Level_Start"].transform.Find("LevelInfo").GetComponent<UILabel>();
-                text1.text = "Level " + (GameManager.CurrentLevel+1).ToString();
+                UILabel startLevelInfo = guiStates["Level_Start"].transform.Find("LevelInfo").GetComponent<UILabel>();
+                startLevelInfo.text = "Level " + (GameManager.CurrentLevel+1).ToString();
                 if(GameData.Instance.Unlimited==1)
                 {
                     guiStates["Level_Start"].transform.Find("Btn_Shop").gameObject.SetActive(false);
@@ -1009,8 +1009,8 @@ public class GUIRoot : MonoBehaviour
                 OpenCheckboxes(_checkBoxIngamePos);
 
 
-                UILabel text2 = guiStates["Level_Restart"].transform.Find("LevelInfo").GetComponent<UILabel>();
-                text2.text = "Level " + (GameManager.CurrentLevel + 1).ToString();
+                UILabel pauseLevelInfo = guiStates["Level_Restart"].transform.Find("LevelInfo").GetComponent<UILabel>();
+                pauseLevelInfo.text = "Level " + (GameManager.CurrentLevel + 1).ToString();
 
                 ShowCoins(true);
 

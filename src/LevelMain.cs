@@ -236,7 +236,7 @@ public class LevelMain : MonoBehaviour
 		_joySpeeds[2] = 3.5f;
 		
 		
-		Object _sRing = Resources.Load("StartRing",typeof(GameObject));
+		Object _startRingPrefab = Resources.Load("StartRing",typeof(GameObject));
 		
 		_kugelnTransform = new Transform[kugelGOs.Length];
 		_startRings = new Rigidbody[kugelGOs.Length];
@@ -267,15 +267,15 @@ public class LevelMain : MonoBehaviour
 			// sets the friction for real.
 			_kugeln[_kugelCount].GetComponentInParent<Collider>().material.dynamicFriction = _rbFriction;
 			
-			GameObject _sR_Instance = Instantiate(_sRing) as GameObject;
-			_sR_Instance.transform.parent = _levelHolder.transform;
-			_sR_Instance.transform.position = _kugelInstance.transform.position;
-			_startRings[_kugelCount] = _sR_Instance.GetComponent<Rigidbody>();
+			GameObject _startRingInstance = Instantiate(_startRingPrefab) as GameObject;
+			_startRingInstance.transform.parent = _levelHolder.transform;
+			_startRingInstance.transform.position = _kugelInstance.transform.position;
+			_startRings[_kugelCount] = _startRingInstance.GetComponent<Rigidbody>();
 			
 			
 			// Stops the start ring from resting on the bottom plate, so it can sink through it in
 			// Update.
-			Physics.IgnoreCollision(GameObject.Find("Bottom").GetComponent<BoxCollider>().collider, _sR_Instance.GetComponentInChildren<MeshCollider>().collider);
+			Physics.IgnoreCollision(GameObject.Find("Bottom").GetComponent<BoxCollider>().collider, _startRingInstance.GetComponentInChildren<MeshCollider>().collider);
 			
 			
 			_initPos[_kugelCount] = _kugeln[_kugelCount].position;
@@ -453,13 +453,13 @@ public class LevelMain : MonoBehaviour
 			if(fromCheckpoint)
 			if(_kugelCount != _lastKugelInHole && _restingBalls[_kugelCount] == false)
 			{
-				Vector3 _right = _kugeln[_kugelCount].position;
+				Vector3 _ballPos = _kugeln[_kugelCount].position;
 				
 				foreach(Vector3 _lastGood in _lastGoodPosition)
 				{
 					// The loop variable is unused, so this check just repeats once per ball with
 					// the same result.
-					if(_right == _lastGoodPosition[_lastKugelInHole] || Vector3.Distance(_right, _lastGoodPosition[_lastKugelInHole]) < 0.3f)
+					if(_ballPos == _lastGoodPosition[_lastKugelInHole] || Vector3.Distance(_ballPos, _lastGoodPosition[_lastKugelInHole]) < 0.3f)
 					{
 									
 						if(_previousGoodPosition[_kugelCount] == Vector3.zero || _previousGoodPosition[_kugelCount] == Vector3.one)
@@ -549,43 +549,43 @@ public class LevelMain : MonoBehaviour
 			// Counts the rings still sinking. A ring below -0.1 is parked at -2, and movement
 			// stops when the count hits 0. For example, with 2 balls both rings must pass -0.1 in
 			// the same frame, because the count restarts every frame.
-			int _startRingsOW = _kugeln.Length;
+			int _ringsSinking = _kugeln.Length;
 			
 			for(int i = 0; i < _kugeln.Length; i++ )
 			{
-				Vector3 _right = _kugelnTransform[i].position;
-				_right.y -= 0.1f;
+				Vector3 _ballPos = _kugelnTransform[i].position;
+				_ballPos.y -= 0.1f;
 				
-				_shadowsTransforms[i].position = _right;
-				_sparkleTransforms[i].position = _right + _sparkleOffset;
+				_shadowsTransforms[i].position = _ballPos;
+				_sparkleTransforms[i].position = _ballPos + _sparkleOffset;
 				
 				if(GameManager.Instance.flashLight || flashLight)
 				{
 					if(_running)
 					if(_kugeln.Length == 1)
 					{
-						_right.y = 1.4f;
-						_glowTransform.position = _right;
+						_ballPos.y = 1.4f;
+						_glowTransform.position = _ballPos;
 					}
 				}
 				
 				if(_startRingMoving)
 				{
-					Vector3 _op = _startRings[i].position;
-					_op.y -= 0.5f * Time.deltaTime;
+					Vector3 _ringPos = _startRings[i].position;
+					_ringPos.y -= 0.5f * Time.deltaTime;
 					
-					if(_op.y <= -0.1f)
+					if(_ringPos.y <= -0.1f)
 					{
-						_startRingsOW--;
-						_op.y = -2;
+						_ringsSinking--;
+						_ringPos.y = -2;
 					}
 					
-					if(_startRingsOW == 0)
+					if(_ringsSinking == 0)
 					{
 						_startRingMoving = false;
 					}
 					
-					_startRings[i].position = _op;
+					_startRings[i].position = _ringPos;
 					
 					// Keeps the level timer from starting while any ring is still sinking.
 					GameManager.Instance.DelayStartTime();
@@ -619,10 +619,10 @@ public class LevelMain : MonoBehaviour
 		
 		for(int i = 0; i < (_lastGoodPosition.Length); i++)
 		{
-			Vector3 _op = _lastGoodPosition[i];
+			Vector3 _lastGood = _lastGoodPosition[i];
 			// Only the ball that caused the failure decides the result: if it has a checkpoint,
 			// the level can restart from there.
-			if(i == _lastKugelInHole && _op != Vector3.zero)
+			if(i == _lastKugelInHole && _lastGood != Vector3.zero)
 			{
 				_ret = false;
 				break;
@@ -874,10 +874,10 @@ public class LevelMain : MonoBehaviour
 			{
 				_lastKugelInHole = i; 
 				
-				Vector3 _right = _kugeln[i].velocity;
-				_right.x *= 0.1f;
-				_right.z *= 0.1f;
-				_kugeln[i].velocity = _right;
+				Vector3 _vel = _kugeln[i].velocity;
+				_vel.x *= 0.1f;
+				_vel.z *= 0.1f;
+				_kugeln[i].velocity = _vel;
 				
 				if(_myGrounds.Length > 0)
 				{
@@ -893,7 +893,7 @@ public class LevelMain : MonoBehaviour
 				_kugeln[i].Sleep();
 				_kugeln[i].constraints = RigidbodyConstraints.FreezeAll;
 				
-				Vector3 _right = _kugeln[i].position;
+				Vector3 _ballPos = _kugeln[i].position;
 				bool enable = true;
 				
 				if(_onIce[i])
@@ -903,7 +903,7 @@ public class LevelMain : MonoBehaviour
 				// as a checkpoint.
 				foreach(GameObject _deactivator in _deactivators)
 				{
-					if(Vector3.Distance(_right, _deactivator.transform.position) < 0.5f)
+					if(Vector3.Distance(_ballPos, _deactivator.transform.position) < 0.5f)
 					{
 						enable = false;
 						break;
@@ -939,10 +939,10 @@ public class LevelMain : MonoBehaviour
 			{
 				_lastKugelInHole = i;
 				
-				Vector3 _right = _kugeln[i].velocity;
-				_right.x *= 0.1f;
-				_right.z *= 0.1f;
-				_kugeln[i].velocity = _right;
+				Vector3 _vel = _kugeln[i].velocity;
+				_vel.x *= 0.1f;
+				_vel.z *= 0.1f;
+				_kugeln[i].velocity = _vel;
 			}
 			else
 			{
@@ -1005,10 +1005,10 @@ public class LevelMain : MonoBehaviour
 			
 			if(_kugel == _kugeln[i])
 			{
-				Vector3 _right = _kugeln[i].velocity;
-				_right.x *= 0.1f;
-				_right.z *= 0.1f;
-				_kugeln[i].velocity = _right;
+				Vector3 _vel = _kugeln[i].velocity;
+				_vel.x *= 0.1f;
+				_vel.z *= 0.1f;
+				_kugeln[i].velocity = _vel;
 				
 				if(_myGrounds.Length > 0)
 				{
