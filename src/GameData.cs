@@ -629,7 +629,7 @@ public class GameData : MonoBehaviour
             if (len < _levelStars.Length)
             {
                 int[] new_LevelStars = new int[SettingsManager.Instance.LevelCount];
-                int grpIdx = 6;
+                int grpIdx = groupSize;
                 for (int i = 0; i < SettingsManager.Instance.LevelCount; i++)
                 {
                     if (i < grpIdx)
